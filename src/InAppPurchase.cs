@@ -52,6 +52,7 @@ public class InAppPurchase : MonoBehaviour
             case MULTIPLAYER:
                 inAppPurchase_Manager.mpPurchased = true;
                 GameObject.Find("GameManager").GetComponent<MenuManager>().ChangeButtonPremium();
+                inAppPurchase_Manager.UnlockAchievement("premium");
                 break;
             default:
                 break;
@@ -64,6 +65,7 @@ public class InAppPurchase : MonoBehaviour
         {
             case MULTIPLAYER_PACK_SMALL:
                 inAppPurchase_Manager.MultiplayerGamesIncrease(10);
+                inAppPurchase_Manager.UnlockAchievement("spielepaket");
                 break;
             default:
                 break;

@@ -290,6 +290,17 @@ public class MultiplayerGameUi : MonoBehaviour {
 					Debug.Log ("catched an exception, the other player has an older Version.");
 				}
 
+				try {
+					Debug.Log ("try ranked");
+					if (myData [50] == 1)
+						ranked = true;
+					else
+						ranked = false;
+				} catch (IndexOutOfRangeException) {
+					Debug.Log ("catched ranked" );
+					ranked = true;
+				}
+
 				if (myMatch.Status == GP_TBM_MatchStatus.Complete)
 				{
 					GameEndedP1 ();
@@ -324,16 +335,6 @@ public class MultiplayerGameUi : MonoBehaviour {
 						Debug.Log ("invalid question number: " + currentQuestion);
 						RoundEnded ();
 						return;
-					}
-					try {
-						Debug.Log ("try ranked");
-						if (myData [50] == 1)
-							ranked = true;
-						else
-							ranked = false;
-					} catch (IndexOutOfRangeException) {
-						Debug.Log ("catched ranked" );
-						ranked = true;
 					}
 					TimerSwitch ();
 

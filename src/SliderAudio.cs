@@ -29,9 +29,8 @@ public class SliderAudio : MonoBehaviour {
     {
         
 
-        // A saved music volume of 0 is taken as nothing saved yet, so the mixer keeps its
-        // defaults; a real 0 dB music setting is therefore never restored.
-        if (musicFloat != 0)
+        // Restores once volumes were saved; until then the mixer keeps its defaults.
+        if (PlayerPrefs.HasKey("musicVol"))
         {
             sfxSlider.value = sfxFloat;
             musicSlider.value = musicFloat;
