@@ -69,6 +69,34 @@ public sealed class Game : IDisposable
         Assert.True(condition(), "not reached in " + seconds + " s");
     }
 
+    // a question is shown and its timer runs
+    public static bool Asking(CanvasGroup questionUI, Slider timer)
+    {
+        return questionUI.interactable && questionUI.alpha == 1 && timer.value < timer.maxValue;
+    }
+
+    // the answer button whose text is the question's first, right answer, or the next one
+    public static string Answer(Questions q, bool right)
+    {
+        string[] shown = { q.answerArnd, q.answerBrnd, q.answerCrnd, q.answerDrnd };
+        int index = Array.IndexOf(shown, q.answerA);
+        return "checkAnswer" + "ABCD"[right ? index : (index + 1) % 4];
+    }
+
+    // the penalty shot: taps inside both windows, or once at the start
+    public void Shoot(Func<bool> started, Slider slider, Position window, bool score)
+    {
+        Until(started);
+        if (score)
+        {
+            Until(() => slider.value >= window.positionA + 20);
+            Run("tap");
+            Until(() => slider.value <= window.positionB + 130);
+        }
+        Run("tap");
+        Until(() => !started());
+    }
+
     public static T Find<T>(string name = "GameManager")
     {
         return Driver.Objects.First(o => o.name == name).GetComponent<T>();

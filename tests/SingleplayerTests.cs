@@ -6,34 +6,9 @@ public class SingleplayerTests
 {
     static SPGameUi Ui { get { return Driver.Objects.Select(o => o.GetComponent<SPGameUi>()).FirstOrDefault(ui => ui != null); } }
 
-    // a question is shown and its timer runs
     static bool Ready()
     {
-        SPGameUi ui = Ui;
-        return ui != null && ui.questionUI.interactable && ui.questionUI.alpha == 1 && ui.timerSlider.value < ui.timerSlider.maxValue;
-    }
-
-    // the answer button whose text is the question's first, right answer, or the next one
-    static string Answer(bool right)
-    {
-        Questions q = Ui.questions[Ui.currentQuestion];
-        string[] shown = { q.answerArnd, q.answerBrnd, q.answerCrnd, q.answerDrnd };
-        int index = System.Array.IndexOf(shown, q.answerA);
-        return "checkAnswer" + "ABCD"[right ? index : (index + 1) % 4];
-    }
-
-    static void Shoot(Game game, SPgoalkeeper keeper, bool score)
-    {
-        game.Until(() => keeper.goalkeeperStart);
-        Position window = Ui.positions[Ui.currentQuestion];
-        if (score)
-        {
-            game.Until(() => keeper.slider.value >= window.positionA + 20);
-            game.Run("tap");
-            game.Until(() => keeper.slider.value <= window.positionB + 130);
-        }
-        game.Run("tap");
-        game.Until(() => !keeper.goalkeeperStart);
+        return Ui != null && Game.Asking(Ui.questionUI, Ui.timerSlider);
     }
 
     [Fact]
@@ -56,10 +31,10 @@ public class SingleplayerTests
                 game.Until(() => !Ui.questionUI.interactable, 16);
                 continue;
             }
-            game.Run(Answer(plan[n] != 'W'));
+            game.Run(Game.Answer(Ui.questions[Ui.currentQuestion], plan[n] != 'W'));
             if (plan[n] != 'W')
             {
-                Shoot(game, Ui.goalkeeper, plan[n] == 'G');
+                game.Shoot(() => Ui.goalkeeper.goalkeeperStart, Ui.goalkeeper.slider, Ui.positions[Ui.currentQuestion], plan[n] == 'G');
                 goals += plan[n] == 'G' ? 1 : 0;
                 Assert.Equal(plan[n] == 'G' ? "+1" : "Fail!", Game.Text("goalText"));
             }
