@@ -187,7 +187,6 @@ public class GP_TBM_LoadMatchesResult : GooglePlayResult
 
 public class AndroidActivityResult
 {
-    public bool IsSucceeded;
 }
 
 public class GooglePurchaseTemplate

@@ -221,15 +221,13 @@ namespace UnityEngine
         public bool interactable { get; set; } = true;
     }
 
-    // no sound device: Play only starts the clip in name
     public class AudioSource : Component
     {
         public AudioClip clip { get; set; }
-        public bool isPlaying { get; private set; }
 
+        // no sound device: nothing is heard
         public void Play()
         {
-            isPlaying = true;
         }
     }
 

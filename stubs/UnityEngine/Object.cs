@@ -126,7 +126,7 @@ namespace UnityEngine
 
     public class Transform
     {
-        public GameObject gameObject;
+        internal GameObject gameObject;
         public Vector2 localPosition;
         internal Transform parent;
 
@@ -148,11 +148,7 @@ namespace UnityEngine
         }
     }
 
-    public class Behaviour : Component
-    {
-    }
-
-    public class MonoBehaviour : Behaviour
+    public class MonoBehaviour : Component
     {
         public Coroutine StartCoroutine(IEnumerator routine)
         {
