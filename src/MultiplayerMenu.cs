@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using SA.Common.Pattern;
 
 /// <summary>
-/// Drives the online match menu: registers for turn-based match events while signed in, starts
+/// Drives the online match menu: registers for turn-based match events (their updates while signed in), starts
 /// ranked or friend matches, shows open turns and remaining credits, and spawns the game UI once it
 /// is the player's turn.
 /// </summary>
@@ -91,17 +91,18 @@ public class MultiplayerMenu : MonoBehaviour {
     {
         Debug.Log("MultiPlayerMenu START");
         // MULTIPLAYER:
+        // Registered even when signed out, so a sign-in through the new game button can start matches.
+        GooglePlayConnection.ActionPlayerConnected += ActionPlayerConnected;
+        GooglePlayConnection.ActionPlayerDisconnected += ActionPlayerDisconnected;
+        GooglePlayTBM.ActionMatchCreationCanceled += ActionMatchCreationCanceled;
+        GooglePlayTBM.ActionMatchInitiated += ActionMatchInitiated;
+        GooglePlayTBM.ActionMatchTurnFinished += ActionMatchTurnFinished;
+        GooglePlayTBM.ActionMatchReceived += ActionMatchReceived;
+        GooglePlayTBM.ActionMatchesResultLoaded += ActionMatchesResultLoaded;
         if(GooglePlayConnection.State == GPConnectionState.STATE_CONNECTED)
         {
             GooglePlayTBM.instance.RegisterMatchUpdateListener();
-            GooglePlayConnection.ActionPlayerConnected += ActionPlayerConnected;
-            GooglePlayConnection.ActionPlayerDisconnected += ActionPlayerDisconnected;
-            GooglePlayTBM.ActionMatchCreationCanceled += ActionMatchCreationCanceled;
-            GooglePlayTBM.ActionMatchInitiated += ActionMatchInitiated;
             GooglePlayTBM.ActionMatchUpdated += ActionMatchUpdated;
-            GooglePlayTBM.ActionMatchTurnFinished += ActionMatchTurnFinished;
-            GooglePlayTBM.ActionMatchReceived += ActionMatchReceived;
-            GooglePlayTBM.ActionMatchesResultLoaded += ActionMatchesResultLoaded;
 
             DisplayOpenMyTurnMatches();
             DisplayGamesLeft();
@@ -355,6 +356,7 @@ public class MultiplayerMenu : MonoBehaviour {
         }
         else
         {
+            myTurns = 0;
             myTurnDisplay.alpha = 0;
         }
     }

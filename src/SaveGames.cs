@@ -143,6 +143,7 @@ public class SaveGames : MonoBehaviour {
 
     void ActionGameSaveRemoved(GP_DeleteSnapshotResult result) 
     {
+        GooglePlaySavedGamesManager.ActionGameSaveRemoved -= ActionGameSaveRemoved;
         if(result.IsSucceeded) 
         {
             AndroidMessage.Create("Success", "Snapshot with id " + result.SnapshotId + " is successfully removed");

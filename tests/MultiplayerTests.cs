@@ -65,6 +65,11 @@ public class MultiplayerTests
             Assert.Equal("Du hast keine Ranked Spiele mehr!", Game.Text("bannerText"));
             Assert.Null(Ui);
 
+            // signed out while the match menu loads, then signed in through the new game button
+            InApp.multiplayerGamesLeft = 1;
+            alone.Run("BackButton", "wait 1", "Multiplayer", "Disconnect", "wait 2", "newGamebutton", "wait 1", "newGamebutton", "wait 4");
+            Assert.NotNull(Ui);
+
             alone.Start(null);
             alone.Run("Multiplayer", "wait 2");
             Assert.Equal("Du bist nicht eingeloggt!", Game.Text("bannerText"));
