@@ -314,23 +314,23 @@ public class MultiplayerGameUi : MonoBehaviour {
 				
 					{
 						//player one gets his match data 
-                        score.playerScore1 = (int) myData[47];
-						score.playerScore2 = (int) myData[48]; 
+                        score.playerScore1 = myData[47];
+						score.playerScore2 = myData[48]; 
 					} 
 
 					//Player two gets his match data;
 					else if (isSecond == true) 
 					{
 						isSecond = true;
-                        score.playerScore1 = (int) myData[48];
-						score.playerScore2 = (int) myData[47];
+                        score.playerScore1 = myData[48];
+						score.playerScore2 = myData[47];
 					}
 
 
 					//Rounds are sent by p1 and passed on to p1 already containing the run round number
-					round = (int) myData[46]; 
+					round = myData[46]; 
 
-					currentQuestion = (int) myData[45];
+					currentQuestion = myData[45];
 					if (currentQuestion >= questions.Length && currentQuestion != 10) {
 						Debug.Log ("invalid question number: " + currentQuestion);
 						RoundEnded ();
@@ -780,8 +780,8 @@ public class MultiplayerGameUi : MonoBehaviour {
 		questionUI.interactable = false;
 		questionUI.alpha = 0;
 
-        score.playerScore1 = (int) myData[47];
-		score.playerScore2 = (int) myData[48];
+        score.playerScore1 = myData[47];
+		score.playerScore2 = myData[48];
 		displayName.DisplayNames (myMatch);
 		score.ShowScore(displayName.playerName1, displayName.playerName2);
 		Debug.Log("score 1: "+score.playerScore1  +" score 2: "+ score.playerScore2);
@@ -844,8 +844,8 @@ public class MultiplayerGameUi : MonoBehaviour {
 	 * **/
 	public void GameEndedP2()
 	{
-        score.playerScore1 = (int) myData[48];
-		score.playerScore2 = (int) myData[47];
+        score.playerScore1 = myData[48];
+		score.playerScore2 = myData[47];
 		score.ShowScore(displayName.playerName2, displayName.playerName1);
 		displayName.DisplayNames (myMatch);
 		Debug.Log("score 1: "+score.playerScore1  +" score 2: "+ score.playerScore2);

@@ -377,7 +377,7 @@ public class MultiplayerMenu : MonoBehaviour {
         yield return new WaitForSeconds(3);
         myMatch = result.Match;
         ShowMenu(false);
-        GameObject obj = Instantiate(gameUi) as GameObject;
+        GameObject obj = Instantiate(gameUi);
         obj.transform.SetParent(canvas.transform, false);
     }
     #endregion

@@ -280,7 +280,7 @@ public class SPGameUi : MonoBehaviour
             // For example 600 becomes 4 and 88, since 4 * 128 + 88 = 600. Range(459, 765) gives
             // 459..764.
             int firstRnd = UnityEngine.Random.Range(459, 765);
-            myData[index] = (byte)((int)firstRnd / 128);
+            myData[index] = (byte)(firstRnd / 128);
             index++;
             myData[index] = (byte)(firstRnd - myData[index - 1] * 128);
             index++;           
@@ -288,7 +288,7 @@ public class SPGameUi : MonoBehaviour
             // 0..305; split into high and low bytes the same way as firstRnd.
             int secondRnd = UnityEngine.Random.Range(0, 306);
 
-            myData[index] = (byte)((int)(secondRnd / 128));
+            myData[index] = (byte)(secondRnd / 128);
             index++;
             myData[index] = (byte)(secondRnd - myData[index - 1] * 128);
             index++;
