@@ -30,11 +30,11 @@ public class PurchaseMessageBoxScript : MonoBehaviour {
         switch (methodname)
         {
             case "buybutton":
-                InAppPurchase.purchase("premium_wowquiz");
+                InAppPurchase.purchase(InAppPurchase.MULTIPLAYER);
                 
                 break;
             case "buybutton_small":
-                InAppPurchase.purchase("small_pack_wowquiz");
+                InAppPurchase.purchase(InAppPurchase.MULTIPLAYER_PACK_SMALL);
                 break;
           default:
                 Debug.Log("WRONG METHODNAME");
