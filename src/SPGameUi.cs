@@ -187,20 +187,20 @@ public class SPGameUi : MonoBehaviour
     public void newRound()
     {
         Debug.Log ("newRound");
-        int[] chosenAnswers = new int[questionCollection.Questions.Length];
-        for (int i = 0; i < chosenAnswers.Length; i++)
+        int[] allQuestions = new int[questionCollection.Questions.Length];
+        for (int i = 0; i < allQuestions.Length; i++)
         {
-            chosenAnswers[i] = i;
+            allQuestions[i] = i;
         }
-        chosenAnswers = RandomizeArray(chosenAnswers);
+        allQuestions = RandomizeArray(allQuestions);
 
-        int[] rndn = new int[5];
-        for (int i = 0; i < rndn.Length; i++)
+        int[] chosenQuestions = new int[5];
+        for (int i = 0; i < chosenQuestions.Length; i++)
         {
-            rndn[i] = chosenAnswers[i];
-            Debug.Log("Questions nr: " + chosenAnswers[i]);
+            chosenQuestions[i] = allQuestions[i];
+            Debug.Log("Questions nr: " + allQuestions[i]);
         }
-        initializeData(rndn);
+        initializeData(chosenQuestions);
     }
 
     public void nextQuestion()
