@@ -9,7 +9,7 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 
 
-/** PAGE 5 is the Multiplayer GAME PAGE, it cotains the main game function as well,
+/** This is the Multiplayer GAME PAGE, it cotains the main game function as well,
  *  mutliplayer data get saved and the match will be updated and saved 
  *  to Google Servers, additionally we pass on Data to MPGoalkeeper to be used
  *  to react on the followup question data saved.
